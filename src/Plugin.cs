@@ -29,14 +29,14 @@ namespace BetterFPSLowSpecGPU
             /// <summary>
             /// Runs every frame while the loading scene is valid, not once. After the first call
             /// "Ocean" is inactive, so GameObject.Find no longer returns it and the next call
-            /// dereferences null.
+            /// passes over it.
             /// </summary>
             void FixOggetti()
             {
 
               if(renderingoceano.Value==false)
                 {
-                    GameObject.Find("Ocean").SetActive(false);
+                    GameObject.Find("Ocean")?.SetActive(false);
                 }
             
             }
@@ -80,30 +80,30 @@ namespace BetterFPSLowSpecGPU
             }
             /// <summary>
             /// Sets the activity of scene objects from the toggles. GameObject.Find only returns
-            /// active objects, so after one is turned off, a later call for it throws. That is why
+            /// active objects, so after one is turned off, a later call passes over it. That is why
             /// the menu says these can only be disabled during play, and they come back on a fresh
             /// load.
             /// </summary>
             void ApplicaImpostazioni2()
             {
-                GameObject.Find("_Billboards_").SetActive(billboards.Value);
+                GameObject.Find("_Billboards_")?.SetActive(billboards.Value);
                 // Only ever deactivates the ocean, unlike the lines around it that pass the toggle
                 // through.
                 if(renderingoceano.Value==false)
                 {
-                    GameObject.Find("Ocean").SetActive(false);
+                    GameObject.Find("Ocean")?.SetActive(false);
                 }
-                GameObject.Find("HLODLayers").SetActive(hlodlayers.Value);
-                GameObject.Find("TreeLodGrid").SetActive(treelodgrid.Value);
-                GameObject.Find("Pool_SmallBush").SetActive(smallbush.Value);
-                GameObject.Find("Pool_Moss").SetActive(muschio.Value);
-                GameObject.Find("Pool_WoodChips").SetActive(truciolilegno.Value);
-                GameObject.Find("Pool_BeachWaves").SetActive(ondespiaggia.Value);
+                GameObject.Find("HLODLayers")?.SetActive(hlodlayers.Value);
+                GameObject.Find("TreeLodGrid")?.SetActive(treelodgrid.Value);
+                GameObject.Find("Pool_SmallBush")?.SetActive(smallbush.Value);
+                GameObject.Find("Pool_Moss")?.SetActive(muschio.Value);
+                GameObject.Find("Pool_WoodChips")?.SetActive(truciolilegno.Value);
+                GameObject.Find("Pool_BeachWaves")?.SetActive(ondespiaggia.Value);
                 // These three are always deactivated, with no setting behind them.
-                GameObject.Find("OceanWaterFX").SetActive(false);
-                GameObject.Find("WaterRipplesNormalProjector").SetActive(false);
-                GameObject.Find("EnvironmentWWFX").SetActive(false);
-                GameObject.Find("Pool_SmallTree").SetActive(piccolialberi.Value);
+                GameObject.Find("OceanWaterFX")?.SetActive(false);
+                GameObject.Find("WaterRipplesNormalProjector")?.SetActive(false);
+                GameObject.Find("EnvironmentWWFX")?.SetActive(false);
+                GameObject.Find("Pool_SmallTree")?.SetActive(piccolialberi.Value);
             }
             /// <summary>
             /// Scene checks use IsValid, meaning the scene is currently loaded. The title and

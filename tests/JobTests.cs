@@ -105,13 +105,16 @@ public class JobTests
     [Fact]
     public void SecondApply()
     {
-        var (output, _) = Run(OpenMenu + "click 20\nclick 24\nframe\nworld\n");
-        Assert.Contains("Pool_Moss inactive\n", output);
-        Assert.Contains("OceanWaterFX inactive\nWaterRipplesNormalProjector inactive\nEnvironmentWWFX inactive\nPool_SmallTree active\n", output);
-        Assert.Contains("_Billboards_ active\nOcean active\nHLODLayers active\nTreeLodGrid active\nPool_SmallBush active\n", output);
-
-        (output, _) = Run(OpenMenu + "click 16\nclick 24\nframe\nworld\n");
-        Assert.Contains("Ocean inactive\n", output);
+        var (output, _) = Run(OpenMenu + "click 20\nclick 24\nframe\nworld\n"
+            + "click 16\nclick 23\nclick 24\nframe\nworld\nclick 16\nclick 24\nframe\nworld\n");
+        string[] worlds = output.Split("BetterFPSLowSpecGPU active\n");
+        Assert.Contains("Pool_Moss inactive\n", worlds[1]);
+        Assert.Contains("OceanWaterFX inactive\nWaterRipplesNormalProjector inactive\nEnvironmentWWFX inactive\nPool_SmallTree active\n", worlds[1]);
+        Assert.Contains("_Billboards_ active\nOcean active\nHLODLayers active\nTreeLodGrid active\nPool_SmallBush active\n", worlds[1]);
+        Assert.Contains("Ocean inactive\n", worlds[2]);
+        Assert.Contains("Pool_SmallTree inactive\n", worlds[2]);
+        Assert.Contains("Ocean inactive\n", worlds[3]);
+        Assert.DoesNotContain("Exception", output);
     }
 
     [Theory]
@@ -119,7 +122,8 @@ public class JobTests
     [InlineData("true", "active")]
     public void Loading(string oceanWaves, string ocean)
     {
-        var (output, _) = Run("load SonsMainLoading\nload SonsMain\nframe\nworld\n", $"[Rendering Onde Oceano]\n = {oceanWaves}\n");
+        var (output, _) = Run("load SonsMainLoading\nload SonsMain\nframe\nframe\nworld\n", $"[Rendering Onde Oceano]\n = {oceanWaves}\n");
         Assert.Contains($"\nOcean {ocean}\n", output);
+        Assert.DoesNotContain("Exception", output);
     }
 }
