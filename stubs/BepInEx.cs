@@ -69,8 +69,8 @@ namespace BepInEx.Configuration
                 {
                     if (line.StartsWith('[') && line.EndsWith(']'))
                         section = line[1..^1];
-                    else if (line.Contains('=') && !line.StartsWith('#'))
-                        values[(section, line[..line.IndexOf('=')].Trim())] = line[(line.IndexOf('=') + 1)..].Trim();
+                    else if (line.Split('=', 2) is [string key, string value] && !line.StartsWith('#'))
+                        values[(section, key.Trim())] = value.Trim();
                 }
             if (saveOnInit)
                 Save();
