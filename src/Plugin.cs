@@ -389,7 +389,7 @@ namespace BetterFPSLowSpecGPU
             // Keeps the component alive across scene changes so Update can watch every scene.
             UnityEngine.Object.DontDestroyOnLoad(impostazioniobj);
 
-            Log.LogInfo("Loaded BetterFPSLowSpecsGPU 0.0.1 by PelmeFen");
+            Log.LogInfo($"Loaded {NAME} {VERSION} by {AUTHOR}");
         }
     }
 }
